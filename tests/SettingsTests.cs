@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
 using Microsoft.Win32;
+using TpeConfig;
 using TpeConfig.Model;
 using Xunit;
 
@@ -34,5 +37,31 @@ public class SettingsTests
     {
         var settings = new EngineSettings { SettingsFlag = 0x1003, VerticalScroll = false };
         Assert.Equal(0x002, settings.SettingsFlag);
+    }
+
+    [Fact]
+    public void MainWindowShowsAndSavesSettings()
+    {
+        ClearKey();
+        EngineSettings.SaveSettings(new EngineSettings { OmniScroll = true, VerticalScrollSpeed = 4m,
+            WhiteListProcess = new List<string> { "a.exe" } });
+
+        using (var form = new FrmMain())
+        {
+            form.Show();
+            var shown = (EngineSettings)form.Controls.OfType<PropertyGrid>().Single().SelectedObject;
+            Assert.True(shown.OmniScroll);
+            Assert.Equal(4m, shown.VerticalScrollSpeed);
+            var names = form.Controls.OfType<TextBox>().Single();
+            Assert.Equal(new[] { "a.exe" }, names.Lines);
+
+            shown.TwoFingerTap = true;
+            names.Lines = new[] { "b.exe", "", "c.exe" };
+            form.Controls.OfType<Button>().Single().PerformClick();
+        }
+
+        var loaded = EngineSettings.LoadSettings();
+        Assert.True(loaded.OmniScroll && loaded.TwoFingerTap);
+        Assert.Equal(new[] { "b.exe", "c.exe" }, loaded.WhiteListProcess);
     }
 }
