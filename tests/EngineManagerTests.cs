@@ -11,7 +11,7 @@ public class EngineManagerTests
 {
     public EngineManagerTests()
     {
-        // As the README's start does: the stand-ins on PATH, and the folder an installer makes.
+        // As the README's start does: the stand-ins on PATH.
         var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
         while (!Directory.Exists(Path.Combine(dir.FullName, "stubs")))
             dir = dir.Parent;
@@ -20,7 +20,6 @@ public class EngineManagerTests
         if (!path.StartsWith(stubs))
             Environment.SetEnvironmentVariable("PATH", stubs + ":" + path);
         Environment.SetEnvironmentVariable("TOUCHPAD", null);
-        Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/JTech/Touch");
     }
 
     static void WaitFor(Func<bool> condition)
@@ -37,6 +36,10 @@ public class EngineManagerTests
     public void ToggleStartsThenStopsTheEngine()
     {
         int pid = -1;
+        // First run: the data folder does not exist yet.
+        var data = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/JTech";
+        if (Directory.Exists(data))
+            Directory.Delete(data, true);
         try
         {
             Assert.True(EngineManager.CheckAPI());

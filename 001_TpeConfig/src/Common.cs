@@ -37,14 +37,14 @@ namespace TpeConfig
 
         public static string HttpRequest(string url)
         {
-            var webClient = new WebClient();
-            return webClient.DownloadString(url);
+            using (var webClient = new WebClient())
+                return webClient.DownloadString(url);
         }
 
         public static string HttpRequest(string url, NameValueCollection postData)
         {
-            var webClient = new WebClient();
-            return Encoding.UTF8.GetString(webClient.UploadValues(url, "POST", postData));
+            using (var webClient = new WebClient())
+                return Encoding.UTF8.GetString(webClient.UploadValues(url, "POST", postData));
         }
 
         public static void WriteLicenseData(string htDoc)

@@ -54,8 +54,9 @@ namespace TpeStarter
             try
             {
                 // Opening the lock file for writing fails while the engine holds it, so a failure
-                // here is read as the engine running; any other failure to open, such as a missing
-                // folder, is read the same way.
+                // here is read as the engine running; any other failure to open is read the same
+                // way. The folder is made first, as on first run it does not exist yet.
+                Directory.CreateDirectory(Path.GetDirectoryName(engLockFilePath));
                 StreamWriter stream = new StreamWriter(engLockFilePath);
                 stream.Close();
                 return false;
