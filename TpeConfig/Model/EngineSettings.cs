@@ -135,7 +135,7 @@ namespace TpeConfig.Model
             // vertical at 4 and horizontal at 8. The default of twelve zero bytes makes every
             // speed 0.
             var buffer = (byte[])Registry.GetValue(@"HKEY_CURRENT_USER\" + JTC_HKEY_PATH, "AppAuxSettingStruct", 
-                Common.ConcatArray(Common.ConcatArray(BitConverter.GetBytes((int)0), BitConverter.GetBytes((int)0)), BitConverter.GetBytes((int)0))) ?? new byte[12];
+                Common.ConcatArray(Common.ConcatArray(BitConverter.GetBytes(0), BitConverter.GetBytes(0)), BitConverter.GetBytes(0))) ?? new byte[12];
             result.TaskSwitcherSpeed = (decimal)BitConverter.ToSingle(buffer, 0);
             result.VerticalScrollSpeed = (decimal)BitConverter.ToSingle(buffer, 4);
             result.HorizontalScrollSpeed = (decimal)BitConverter.ToSingle(buffer, 8);
@@ -169,7 +169,7 @@ namespace TpeConfig.Model
 
             // This is WHITELIST_MAX_COUNT slots of STRING_CFG_MAX_LENGTH bytes, 256 * 100 = 25,600
             // bytes. It is always written whole, and unused slots stay zero.
-            var temp = new byte[256 * 100];
+            var temp = new byte[WHITELIST_MAX_COUNT * STRING_CFG_MAX_LENGTH];
             for (int i = 0; i < data.WhiteListProcess.Count; i++)
             {
                 // Encoding.ASCII turns each non-ASCII character into '?'.
@@ -178,7 +178,7 @@ namespace TpeConfig.Model
                 {
                     // Slot i starts at byte i * 100, so the third name (i = 2) starts at 200. The
                     // bytes after the name stay zero, which ends it on load.
-                    temp[(i * 100) + j] = arr[j];
+                    temp[(i * STRING_CFG_MAX_LENGTH) + j] = arr[j];
                 }
             }
             Registry.SetValue(@"HKEY_CURRENT_USER\" + JTC_HKEY_PATH, "WhiteListProcess", temp, RegistryValueKind.Binary);
