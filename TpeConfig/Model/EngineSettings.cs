@@ -149,11 +149,11 @@ namespace TpeConfig.Model
 
             for (int i = 0; i < result.WhiteListProcessCount; i++)
             {
-                var temp = Encoding.ASCII.GetString(whitelist, (i * STRING_CFG_MAX_LENGTH), STRING_CFG_MAX_LENGTH);
+                var name = Encoding.ASCII.GetString(whitelist, (i * STRING_CFG_MAX_LENGTH), STRING_CFG_MAX_LENGTH);
                 // A name ends at the first zero byte in its slot. For example, "a.exe" followed by
                 // 95 zero bytes gives "a.exe".
-                temp = temp.Substring(0, temp.IndexOf('\0', 0));
-                result.WhiteListProcess.Add(temp);
+                name = name.Substring(0, name.IndexOf('\0', 0));
+                result.WhiteListProcess.Add(name);
             }
             return result;
         }
@@ -169,19 +169,19 @@ namespace TpeConfig.Model
 
             // This is WHITELIST_MAX_COUNT slots of STRING_CFG_MAX_LENGTH bytes, 256 * 100 = 25,600
             // bytes. It is always written whole, and unused slots stay zero.
-            var temp = new byte[WHITELIST_MAX_COUNT * STRING_CFG_MAX_LENGTH];
+            var whitelist = new byte[WHITELIST_MAX_COUNT * STRING_CFG_MAX_LENGTH];
             for (int i = 0; i < data.WhiteListProcess.Count; i++)
             {
                 // Encoding.ASCII turns each non-ASCII character into '?'.
-                var arr = Encoding.ASCII.GetBytes(data.WhiteListProcess[i]);
-                for (int j = 0; j < arr.Length; j++)
+                var name = Encoding.ASCII.GetBytes(data.WhiteListProcess[i]);
+                for (int j = 0; j < name.Length; j++)
                 {
                     // Slot i starts at byte i * 100, so the third name (i = 2) starts at 200. The
                     // bytes after the name stay zero, which ends it on load.
-                    temp[(i * STRING_CFG_MAX_LENGTH) + j] = arr[j];
+                    whitelist[(i * STRING_CFG_MAX_LENGTH) + j] = name[j];
                 }
             }
-            Registry.SetValue(@"HKEY_CURRENT_USER\" + JTC_HKEY_PATH, "WhiteListProcess", temp, RegistryValueKind.Binary);
+            Registry.SetValue(@"HKEY_CURRENT_USER\" + JTC_HKEY_PATH, "WhiteListProcess", whitelist, RegistryValueKind.Binary);
             Registry.SetValue(@"HKEY_CURRENT_USER\" + JTC_HKEY_PATH, "WhiteListProcessCount", BitConverter.GetBytes(data.WhiteListProcess.Count), RegistryValueKind.Binary);
         }
     }
