@@ -27,9 +27,9 @@ namespace TpeStarter
             p.StartInfo.Arguments = "";
             p.Start();
             p.WaitForExit();
-        // Only the first output line is compared, and it must be exactly "success"; an empty
-        // output gives null and fails the check.
-        if (p.StandardOutput.ReadLine() != "success")
+            // Only the first output line is compared, and it must be exactly "success"; an empty
+            // output gives null and fails the check.
+            if (p.StandardOutput.ReadLine() != "success")
             {
                 MessageBox.Show("Synaptics TouchPad API not available. Please download the latest drivers from your manufacturer site or Synaptics' website", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
