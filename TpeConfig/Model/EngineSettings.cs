@@ -126,22 +126,22 @@ namespace TpeConfig.Model
         {
             var result = new EngineSettings();
 
-            // A missing value reads as four zero bytes, so every switch is off. On first run the
-            // key itself is missing and GetValue returns null, which reads the same way.
+            // A missing value, or on first run a missing key, makes GetValue return null, which
+            // reads as four zero bytes, so every switch is off.
             result.SettingsFlag = BitConverter.ToInt32((byte[])
-                    Registry.GetValue(@"HKEY_CURRENT_USER\" + JTC_HKEY_PATH, "AppSettingsFlag", BitConverter.GetBytes(0)) ?? BitConverter.GetBytes(0), 0);
+                    Registry.GetValue(@"HKEY_CURRENT_USER\" + JTC_HKEY_PATH, "AppSettingsFlag", null) ?? BitConverter.GetBytes(0), 0);
 
             // AppAuxSettingStruct holds three 4-byte floats: task-switcher speed at offset 0,
             // vertical at 4 and horizontal at 8. The default of twelve zero bytes makes every
             // speed 0.
-            var buffer = (byte[])Registry.GetValue(@"HKEY_CURRENT_USER\" + JTC_HKEY_PATH, "AppAuxSettingStruct", 
-                Common.ConcatArray(Common.ConcatArray(BitConverter.GetBytes(0), BitConverter.GetBytes(0)), BitConverter.GetBytes(0))) ?? new byte[12];
+            var buffer = (byte[])Registry.GetValue(@"HKEY_CURRENT_USER\" + JTC_HKEY_PATH, "AppAuxSettingStruct", null)
+                ?? Common.ConcatArray(Common.ConcatArray(BitConverter.GetBytes(0), BitConverter.GetBytes(0)), BitConverter.GetBytes(0));
             result.TaskSwitcherSpeed = (decimal)BitConverter.ToSingle(buffer, 0);
             result.VerticalScrollSpeed = (decimal)BitConverter.ToSingle(buffer, 4);
             result.HorizontalScrollSpeed = (decimal)BitConverter.ToSingle(buffer, 8);
             
             result.WhiteListProcessCount = BitConverter.ToInt32((byte[])
-                Registry.GetValue(@"HKEY_CURRENT_USER\" + JTC_HKEY_PATH, "WhiteListProcessCount", BitConverter.GetBytes(0)) ?? BitConverter.GetBytes(0), 0);
+                Registry.GetValue(@"HKEY_CURRENT_USER\" + JTC_HKEY_PATH, "WhiteListProcessCount", null) ?? BitConverter.GetBytes(0), 0);
 
             // The list is a run of fixed STRING_CFG_MAX_LENGTH-byte slots, one zero-padded ASCII
             // name per slot. Only the first WhiteListProcessCount slots are read.
